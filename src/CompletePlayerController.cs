@@ -2,11 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Rewired;
 /// <summary>
-/// Begin is only the starting value, so the first SwitchState has a state to leave.
-/// </summary>
-public enum PlayerState { Begin, Alone, On_Radeau, Pushing, On_Island };
-
-/// <summary>
 /// Per-player controller. Energy drains every physics step at a rate set by state and by whether
 /// the player moved, and resting refills it. At zero energy the object turns into edible food.
 /// </summary>

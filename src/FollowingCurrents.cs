@@ -1,12 +1,6 @@
 using UnityEngine;
 using System;
 
-/// <summary>
-/// Bit flags, so several currents combine in one int. The declaration order matches the forces
-/// array.
-/// </summary>
-public enum Directions { UP = 1, DOWN = 2, LEFT = 4, RIGHT = 8 };
-
 [RequireComponent(typeof(Rigidbody2D))]
 public class FollowingCurrents : MonoBehaviour {
 

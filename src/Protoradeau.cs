@@ -186,8 +186,9 @@ public class Protoradeau : MonoBehaviour {
             if (health == 0)
             {
                 GetComponents<AudioSource>()[1].Play();
-                // Destruction waits 1.2 seconds while the second AudioSource plays.
-                Destroy(this.gameObject, 1.2f);
+                // Destruction waits 2.5 seconds while the second AudioSource plays, so the return
+                // to the main menu, Invoked 2 seconds on, fires first.
+                Destroy(this.gameObject, 2.5f);
             }
             else
             {

@@ -85,7 +85,7 @@ namespace UnityEngine
 
         // Calls a method by name, private or public, as SendMessage does; a destroyed behaviour
         // gets nothing.
-        public static void Send(MonoBehaviour b, string method, object value = null)
+        internal static void Send(MonoBehaviour b, string method, object value = null)
         {
             MethodInfo m = b.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (m != null && !b.gameObject.destroyed)

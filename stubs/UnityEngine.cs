@@ -357,7 +357,6 @@ namespace UnityEngine
         public RangeAttribute(float min, float max) { }
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute
     {
         public RequireComponent(Type type) { }

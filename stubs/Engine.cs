@@ -164,13 +164,14 @@ namespace UnityEngine
             }
 
             CircleCollider2D[] colliders = Colliders().ToArray();
+            Rigidbody2D[] bodies = colliders.Select(Body).ToArray();
             var touching = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Length; i++)
             {
                 for (int j = i + 1; j < colliders.Length; j++)
                 {
                     CircleCollider2D a = colliders[i], b = colliders[j];
-                    if (Body(a) == Body(b) || (Center(a) - Center(b)).magnitude >= a.radius + b.radius) continue;
+                    if (bodies[i] == bodies[j] || (Center(a) - Center(b)).magnitude >= a.radius + b.radius) continue;
                     touching.Add((a, b));
                     if (contacts.Contains((a, b))) continue;
                     if (a.isTrigger || b.isTrigger)
@@ -180,7 +181,7 @@ namespace UnityEngine
                     }
                     else
                     {
-                        Vector2 relative = Velocity(a) - Velocity(b);
+                        Vector2 relative = Velocity(bodies[i]) - Velocity(bodies[j]);
                         a.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { relativeVelocity = relative });
                         b.gameObject.SendMessage("OnCollisionEnter2D", new Collision2D { relativeVelocity = relative * -1 });
                     }
@@ -194,9 +195,8 @@ namespace UnityEngine
             contacts = touching;
         }
 
-        static Vector2 Velocity(Collider2D c)
+        static Vector2 Velocity(Rigidbody2D body)
         {
-            Rigidbody2D body = Body(c);
             return body == null ? new Vector2(0, 0) : body.velocity;
         }
     }

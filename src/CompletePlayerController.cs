@@ -106,7 +106,7 @@ public class CompletePlayerController : MonoBehaviour
                 this.transform.parent = GameObject.FindGameObjectWithTag("Radeau").transform;
 
                 collider.isTrigger = true;
-                rb2d.velocity.Set(0, 0);
+                rb2d.velocity = new Vector2(0, 0);
                 break;
             case PlayerState.Pushing:
                 rb2d.simulated = false;
@@ -121,7 +121,7 @@ public class CompletePlayerController : MonoBehaviour
                 this.transform.parent = GameObject.FindGameObjectWithTag("Ile").transform;
 
                 collider.isTrigger = true;
-                rb2d.velocity.Set(0, 0);
+                rb2d.velocity = new Vector2(0, 0);
                 break;
         }
     }
@@ -146,8 +146,8 @@ public class CompletePlayerController : MonoBehaviour
 
                 rb2d.velocity = inputMovement * speed;
 
-                // 0 means nothing happened yet and 1 means switched to Pushing. It stops a second
-                // Pushing switch within the same loop.
+                // 0 means nothing happened yet, 1 means switched to Pushing and 2 means climbed
+                // aboard. It stops a second switch within the same loop.
                 int toState = 0;
       
                 foreach (Collider2D c in cols)
@@ -169,7 +169,7 @@ public class CompletePlayerController : MonoBehaviour
                                 }
                             }
                         }
-                        else
+                        else if (toState == 0)
                         {
                             TakeDamage(1);
                             

@@ -24,6 +24,12 @@ public class ControllerChecker : MonoBehaviour
         pauseScreen.SetActive(false);
     }
 
+    private void OnDestroy()
+    {
+        ReInput.ControllerConnectedEvent -= OnControllerConnected;
+        ReInput.ControllerDisconnectedEvent -= OnControllerDisconnected;
+    }
+
     private void OnControllerConnected(ControllerStatusChangedEventArgs args)
     {
         Debug.Log("A controller was connected! Name = " + args.name + " Id = " + args.controllerId + " Type = " + args.controllerType);

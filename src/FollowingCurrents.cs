@@ -50,7 +50,7 @@ public class FollowingCurrents : MonoBehaviour {
         }
         else
         {
-            velocity = 0;
+            waterForceVelocity = 0;
         }
 
         velocity = body.velocity.magnitude;
@@ -115,8 +115,8 @@ public class FollowingCurrents : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only the four straight names clear a bit. Leaving any one zone clears its bit even if
-    /// another zone with that direction still overlaps.
+    /// Each name clears the bits it set; a diagonal zone clears two. Leaving any one zone clears
+    /// its bits even if another zone with that direction still overlaps.
     /// </summary>
     void OnTriggerExit2D(Collider2D other)
     {
@@ -133,6 +133,22 @@ public class FollowingCurrents : MonoBehaviour {
                 break;
             case "Collision_water_right":
                 directions &= ~(int)Directions.RIGHT;
+                break;
+            case "Collision_water_up_right":
+                directions &= ~(int)Directions.UP;
+                directions &= ~(int)Directions.RIGHT;
+                break;
+            case "Collision_water_up_left":
+                directions &= ~(int)Directions.UP;
+                directions &= ~(int)Directions.LEFT;
+                break;
+            case "Collision_water_down_right":
+                directions &= ~(int)Directions.DOWN;
+                directions &= ~(int)Directions.RIGHT;
+                break;
+            case "Collision_water_down_left":
+                directions &= ~(int)Directions.DOWN;
+                directions &= ~(int)Directions.LEFT;
                 break;
         }
     }

@@ -67,7 +67,7 @@ public class Protoradeau : MonoBehaviour {
         }
         else
         {
-            radeauVelocity = 0;
+            waterForceVelocity = 0;
         }
 
         radeauVelocity = body.velocity.magnitude;
@@ -169,6 +169,22 @@ public class Protoradeau : MonoBehaviour {
                 break;
             case "Collision_water_right":
                 directions &= ~(int)Directions.RIGHT;
+                break;
+            case "Collision_water_up_right":
+                directions &= ~(int)Directions.UP;
+                directions &= ~(int)Directions.RIGHT;
+                break;
+            case "Collision_water_up_left":
+                directions &= ~(int)Directions.UP;
+                directions &= ~(int)Directions.LEFT;
+                break;
+            case "Collision_water_down_right":
+                directions &= ~(int)Directions.DOWN;
+                directions &= ~(int)Directions.RIGHT;
+                break;
+            case "Collision_water_down_left":
+                directions &= ~(int)Directions.DOWN;
+                directions &= ~(int)Directions.LEFT;
                 break;
         }
     }

@@ -110,6 +110,10 @@ namespace UnityEngine
             {
                 DestroyNow(child.gameObject);
             }
+            foreach (MonoBehaviour b in obj.GetComponents<MonoBehaviour>().Where(b => b.awoken))
+            {
+                Send(b, "OnDestroy");
+            }
             obj.destroyed = true;
             obj.transform.parent = null;
             GameObject.all.Remove(obj);

@@ -43,6 +43,10 @@ public class ComponentTests
         Engine.Run(2);
         Assert.Equal(0.5f, body.velocity.magnitude, 3);
         Assert.Equal(body.velocity.x, body.velocity.y, 3);
+
+        body.position = new Vector2(100, 100);
+        Engine.Frame();
+        Assert.Equal(0, currents.directions);
     }
 
     [Fact]

@@ -190,6 +190,12 @@ public class GameTests
         Assert.Equal(0, Time.timeScale);
         ReInput.Connect(P(1));
         Assert.True(Time.timeScale == 1 && !pause.active);
+
+        // The level's checker is gone once the menu is loaded.
+        SceneManager.LoadScene("Main Menu");
+        Engine.Frame();
+        ReInput.Disconnect(P(1));
+        Assert.Equal(1, Time.timeScale);
     }
 
     [Fact]
@@ -352,7 +358,7 @@ public class GameTests
     }
 
     [Fact]
-    public void CurrentsAddUpAndOnlyStraightZonesClearTheirBit()
+    public void CurrentsAddUpAndEachZoneClearsItsBitsOnLeaving()
     {
         Rigidbody2D body = RaftAt(15, 0);
         Protoradeau raft = Scenes.raft;
@@ -366,7 +372,7 @@ public class GameTests
         Engine.Frame();
         body.position = new Vector2(0, -20);
         Engine.Frame();
-        Assert.Equal(Directions.UP, (Directions)raft.directions);
+        Assert.Equal(0, raft.directions);
     }
 
     [Fact]

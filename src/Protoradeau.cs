@@ -102,12 +102,12 @@ public class Protoradeau : MonoBehaviour {
         if (isDestroyed || GameObject.FindGameObjectsWithTag ("Player").Length == 0)
         {
 
-            Invoke("pikachu", 2);
+            Invoke("ReturnToMainMenu", 2);
         }
 
     }
 
-    void pikachu ()
+    void ReturnToMainMenu ()
     {
         SceneManager.LoadScene("Main Menu");
     }

@@ -204,7 +204,7 @@ public class CompletePlayerController : MonoBehaviour
                 // A solid raft collider means still standing on the raft, and an island trigger
                 // means stepping onto the island. With neither, the player falls in, loses 1
                 // energy and plays the second AudioSource.
-                bool isInCameraMediumWhenOnRadeau = false;
+                bool isOnSolidRadeau = false;
                 bool isInIslandWhenOnRadeau = false;
                 foreach (Collider2D c in cols)
                 {
@@ -212,7 +212,7 @@ public class CompletePlayerController : MonoBehaviour
                     {
                         if (!c.isTrigger)
                         {
-                            isInCameraMediumWhenOnRadeau = true;
+                            isOnSolidRadeau = true;
                             break;
 
                         }
@@ -232,7 +232,7 @@ public class CompletePlayerController : MonoBehaviour
                 if (isInIslandWhenOnRadeau)
                 {
                     SwitchState(PlayerState.On_Island);
-                } else if (!isInCameraMediumWhenOnRadeau)
+                } else if (!isOnSolidRadeau)
                 {
                     // take damage
                     TakeDamage(1);
@@ -260,14 +260,14 @@ public class CompletePlayerController : MonoBehaviour
 
                 transform.Translate(inputMovement * speed * Time.fixedDeltaTime);
 
-                bool isInCameraMediumWhenOnIsland = false;
+                bool isOnSolidIsland = false;
                 foreach (Collider2D c in cols)
                 {
                     if (c.gameObject.tag == "Ile")
                     {
                         if (!c.isTrigger)
                         {
-                            isInCameraMediumWhenOnIsland = true;
+                            isOnSolidIsland = true;
                             break;
 
                         }
@@ -275,7 +275,7 @@ public class CompletePlayerController : MonoBehaviour
                     }
                 }
 
-                if (!isInCameraMediumWhenOnIsland)
+                if (!isOnSolidIsland)
                 {
                     // take damage
                     TakeDamage(1);

@@ -60,10 +60,10 @@ public class FollowingCurrents : MonoBehaviour {
         {
             if (velocity > maxVelocity)
             {
-                Vector2 body = new Vector2(this.body.velocity.x, this.body.velocity.y);
-                body.Normalize();
-                body *= maxVelocity;
-                this.body.velocity = body;
+                Vector2 cappedVelocity = body.velocity;
+                cappedVelocity.Normalize();
+                cappedVelocity *= maxVelocity;
+                body.velocity = cappedVelocity;
 
             }
         }

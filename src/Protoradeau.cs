@@ -76,10 +76,10 @@ public class Protoradeau : MonoBehaviour {
         {
             if (radeauVelocity > maxVelocity)
             {
-                Vector2 body = new Vector2(this.body.velocity.x, this.body.velocity.y);
-                body.Normalize();
-                body *= maxVelocity;
-                this.body.velocity = body;
+                Vector2 cappedVelocity = body.velocity;
+                cappedVelocity.Normalize();
+                cappedVelocity *= maxVelocity;
+                body.velocity = cappedVelocity;
 
             }
         }

@@ -12,7 +12,7 @@ using UnityEngine.SceneManagement;
 [RequireComponent(typeof(Rigidbody2D))]
 public class Protoradeau : MonoBehaviour {
 
-    public static UnityEngine.Vector2[] forces = new UnityEngine.Vector2[] { new UnityEngine.Vector2(0f, 1f), new UnityEngine.Vector2(0f, -1f), new UnityEngine.Vector2(-1f, 0f), new UnityEngine.Vector2(1f, 0f) };
+    public static Vector2[] forces = new Vector2[] { new Vector2(0f, 1f), new Vector2(0f, -1f), new Vector2(-1f, 0f), new Vector2(1f, 0f) };
 
     public float maxVelocity;
 

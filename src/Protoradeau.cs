@@ -197,7 +197,7 @@ public class Protoradeau : MonoBehaviour {
         if (other.relativeVelocity.magnitude > minVelocityForDamage && (invicibilityTime <= 0))
         {
             // Decrement, then clamp at zero: 1 becomes 0, and 0 stays 0.
-            health = (health -= 1) < 0 ? 0 : health;
+            health = Math.Max(0, health - 1);
 
             if (health == 0)
             {

@@ -4,11 +4,11 @@ using UnityEngine;
 public class Lifebar : MonoBehaviour {
 
     public Sprite[] sprites;
-    SpriteRenderer sprite;
+    SpriteRenderer spriteRenderer;
 
     // Use this for initialization
     void Start () {
-        sprite = GetComponent<SpriteRenderer>();
+        spriteRenderer = GetComponent<SpriteRenderer>();
     }
     
     public void SetFrame(float ratio)
@@ -16,7 +16,7 @@ public class Lifebar : MonoBehaviour {
         if (sprites.Length == 0) return;
         // With 5 sprites, ratio 0.6 gives index (int)(0.6*4) = 2. Only a ratio of 1 reaches the
         // last sprite.
-        sprite.sprite = sprites[(int)(Mathf.Clamp01(ratio) * (sprites.Length - 1))];
+        spriteRenderer.sprite = sprites[(int)(Mathf.Clamp01(ratio) * (sprites.Length - 1))];
 
     }
     // Update is called once per frame

@@ -32,7 +32,7 @@ public class CompletePlayerController : MonoBehaviour
     public bool sleeping;
     [Range(0, 3)]
     public int playerId;
-    private Rewired.Player player;
+    private Player player;
     public float invicibilityDuration;
     public float bouncingMultiplier;
     public float invicibilityTime;
